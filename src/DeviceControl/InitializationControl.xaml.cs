@@ -1,0 +1,8 @@
+using PrintForm;
+using PRIDETRO;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace DeviceControl
+{
+}

@@ -1,0 +1,3 @@
+namespace OPTIMA_EE.Service
+{
+}

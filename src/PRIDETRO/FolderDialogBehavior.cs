@@ -1,0 +1,12 @@
+namespace PRIDETRO
+{
+    /// <summary>
+    /// Holds no state or behaviour; the constructor does nothing.
+    /// </summary>
+    class FolderDialogBehavior
+    {
+        public FolderDialogBehavior()
+        {
+        }
+    }
+}
