@@ -1736,7 +1736,7 @@ namespace PRIDETRO
         {
             if (this.listBoxbadges.SelectedItem == null) return;
             var badge = this.listBoxbadges.SelectedItem as Badge;
-            this.formModifyIdBadge = new FormModifyIdBadge(badge, etatEncodeur);
+            this.formModifyIdBadge = new OPTIMA_EE.FormModifyIdBadge(badge, etatEncodeur);
             this.lectureCarteHandler = new LectureCarteHandler(formModifyIdBadge.LireCarte);
             this.formModifyIdBadge.ShowDialog();
 

@@ -2,7 +2,6 @@ using ControlLibraryPrintBadge;
 using OPTIMA_EE;
 using OPTIMA_EE.Model;
 using OPTIMA_EE.Service;
-using OPTIMA_EE.Udl;
 using PrintForm;
 using QRCoder;
 using System;

@@ -3,7 +3,6 @@ using System;
 using System.Net;
 using System.Net.Http;
 using System.Text;
-using Newtonsoft.Json.Schema;
 using PRIDETRO;
 using System.Net.Security;
 using OPTIMA_EE.Model;
