@@ -75,6 +75,14 @@ namespace PRIDETRO
 
                 plages = new List<PlageHoraire>();
                 plages.AddRange(_badgeService.GetPlagesHorairesUtilisateurs());
+                // The two fixed access entries head the slot list; their negative indexes are
+                // never those of a server slot.
+                plageAccèsPermanent = new PlageHoraire();
+                plageAccèsPermanent.IndexPlage = -1;
+                plageAccèsPermanent.Libelle = labelAccesPermanent.Content.ToString();
+                plageDuGroupe = new PlageHoraire();
+                plageDuGroupe.IndexPlage = -2;
+                plageDuGroupe.Libelle = labelPlageGroupe.Content.ToString();
 
                 // Created before GérerBoutonOK runs, because that method reads it.
                 badgesDeLaListe = new List<Badge>();
@@ -150,7 +158,7 @@ namespace PRIDETRO
                     {
                         if (sociétéSélectionnée.EstSélectionnée)
                         {
-                            if (plage.SociétésId.IndexOf(sociétéSélectionnée.SocieteId) > 0) plagesFiltrées.Add(plage);
+                            if (plage.SociétésId.Contains(sociétéSélectionnée.SocieteId)) plagesFiltrées.Add(plage);
                         }
                     }
                 }

@@ -790,14 +790,17 @@ namespace PRIDETRO
                 }
                 else
                 {
-                    // Removing the handler before adding it keeps exactly one subscription,
-                    // however many times this branch runs. The handler also unsubscribes itself
+                    // Removing both handlers before adding the one for this capture keeps exactly
+                    // one subscription, however many times this branch runs: the encoding panel's
+                    // (fingerId 0) or the finger's. The finger's handler also unsubscribes itself
                     // after one event.
                     fileWatcher.Changed -= fileWatcher_Changed;
+                    fileWatcher.Changed -= fileEncoderWatcher_Changed;
                     // Arguments are separated by carriage returns as the external program expects
                     // them. The folder passed to it is the one watched for Enrol.sag.
                     System.Diagnostics.Process.Start(Tools.ApplicationPath + "\\sagem\\CBMProx485USB.exe", "Cancel\rShow\r" + Tools.StrCommonApplicationData + "fingerPrint");
-                    fileWatcher.Changed += fileWatcher_Changed;
+                    if (fingerId == 0) fileWatcher.Changed += fileEncoderWatcher_Changed;
+                    else fileWatcher.Changed += fileWatcher_Changed;
                 }
 
             }

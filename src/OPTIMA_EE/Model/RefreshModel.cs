@@ -2,8 +2,8 @@ namespace OPTIMA_EE.Model
 {
     public class RefreshModel
     {
-        public long Tick { get; internal set; }
-        public int LastEvenementId { get; internal set; }
-        public bool IsBackupRunning { get; internal set; }
+        public long Tick { get; set; }
+        public int LastEvenementId { get; set; }
+        public bool IsBackupRunning { get; set; }
     }
 }
