@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using OPTIMA_EE;
+using OPTIMA_EE.Model;
+using OPTIMA_EE.Service;
+using Xunit;
+
+namespace OptimaEE.Tests
+{
+    /// <summary>
+    /// Starts the server stand-in in-process on a free port and joins the shared API to it as
+    /// FormStart does. Tests that use it run one at a time, since the API and its token are shared.
+    /// </summary>
+    public class ServerFixture : IDisposable
+    {
+        public OptimaServerStandIn.ServeurOptima Serveur { get; }
+        public string Host { get; }
+        public string Scheme { get; }
+
+        public ServerFixture()
+        {
+            var libre = new TcpListener(IPAddress.Loopback, 0);
+            libre.Start();
+            int port = ((IPEndPoint)libre.LocalEndpoint).Port;
+            libre.Stop();
+            string dossier = Path.Combine(Path.GetTempPath(), "optima-tests-" + Guid.NewGuid().ToString("N"));
+            Serveur = new OptimaServerStandIn.ServeurOptima(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json"), dossier);
+            Serveur.Demarrer(port);
+            Host = "127.0.0.1:" + port;
+            Scheme = OptimaEEContext.Api.InitializeHost(Host);
+            OptimaEEContext.Host = Host;
+            OptimaEEContext.HostName = "127.0.0.1";
+            OptimaEEContext.Scheme = Scheme;
+        }
+
+        public Utilisateur LoginAdmin()
+        {
+            return new LoginService(OptimaEEContext.Api).Login(1, "admin", "fr_FR");
+        }
+
+        public void Dispose()
+        {
+            Serveur.Dispose();
+        }
+    }
+
+    [CollectionDefinition("server")]
+    public class ServerCollection : ICollectionFixture<ServerFixture>
+    {
+    }
+}
