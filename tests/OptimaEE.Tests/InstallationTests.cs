@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using OPTIMA_EE;
 using OPTIMA_EE.Model;
@@ -39,24 +39,24 @@ namespace OptimaEE.Tests
         }
 
         [Fact]
-        public void SaveDownloadsTheBackupItStarted()
+        public async Task SaveDownloadsTheBackupItStarted()
         {
             string dossier = Path.Combine(Path.GetTempPath(), "optima-save-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dossier);
-            string nom = new UploadService().Save(dossier).Result;
+            string nom = await new UploadService().Save(dossier);
 
             Assert.NotEqual("sauvegarde_20260101_080000_000.json", nom);
             string fichier = Path.Combine(dossier, nom);
-            for (int i = 0; i < 50 && !(File.Exists(fichier) && new FileInfo(fichier).Length > 0); i++) Thread.Sleep(100);
+            for (int i = 0; i < 50 && !(File.Exists(fichier) && new FileInfo(fichier).Length > 0); i++) await Task.Delay(100);
             Assert.Contains("\"Badges\"", File.ReadAllText(fichier));
         }
 
         [Fact]
-        public void UpdateIsUploadedThenReportedInProgress()
+        public async Task UpdateIsUploadedThenReportedInProgress()
         {
             string fichier = Path.GetTempFileName();
             File.WriteAllText(fichier, "update");
-            Assert.True(new UploadService().UpdateMAJ(fichier, "client.update").Result);
+            Assert.True(await new UploadService().UpdateMAJ(fichier, "client.update"));
             Assert.True(new InstallationService(OptimaEEContext.Api).GetModel().IsUpdateProcess);
         }
     }
