@@ -32,7 +32,6 @@ namespace OptimaServerStandIn
         public TimeSpan Duree { get; set; } = TimeSpan.FromSeconds(3);
         public Donnees Donnees { get; }
         public string DossierTravail { get; }
-        public int Port { get; private set; }
 
         public ServeurOptima(string fichierSeed, string dossierTravail)
         {
@@ -48,7 +47,6 @@ namespace OptimaServerStandIn
         /// <summary>Listens on 127.0.0.1 only.</summary>
         public void Demarrer(int port)
         {
-            Port = port;
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
             Task.Run(() =>

@@ -11,11 +11,9 @@ using System.Windows.Markup;
 
 namespace Xceed.Wpf.Toolkit
 {
+    /// <summary>The screens only use Custom: the date is shown in FormatString.</summary>
     public enum DateTimeFormat
     {
-        FullDateTime,
-        LongDate,
-        ShortDate,
         Custom
     }
 
@@ -56,7 +54,7 @@ namespace Xceed.Wpf.Toolkit
     {
         private DateTime? _value;
 
-        public DateTimeFormat Format { get; set; } = DateTimeFormat.FullDateTime;
+        public DateTimeFormat Format { get; set; } = DateTimeFormat.Custom;
         public string FormatString { get; set; } = "";
 
         public event RoutedPropertyChangedEventHandler<object> ValueChanged;
@@ -69,18 +67,16 @@ namespace Xceed.Wpf.Toolkit
                 if (_value == value) return;
                 var old = _value;
                 _value = value;
-                Text = value.HasValue ? value.Value.ToString(Pattern, CultureInfo.InvariantCulture) : "";
+                Text = value.HasValue ? value.Value.ToString(FormatString, CultureInfo.InvariantCulture) : "";
                 ValueChanged?.Invoke(this, new RoutedPropertyChangedEventArgs<object>(old, value));
             }
         }
-
-        private string Pattern => Format == DateTimeFormat.Custom ? FormatString : Format == DateTimeFormat.ShortDate ? "d" : Format == DateTimeFormat.LongDate ? "D" : "F";
 
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
             base.OnTextChanged(e);
             DateTime parsed;
-            if (DateTime.TryParseExact(Text, Pattern, CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed)) Value = parsed;
+            if (DateTime.TryParseExact(Text, FormatString, CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed)) Value = parsed;
             else if (Text == "") Value = null;
         }
     }

@@ -16,7 +16,6 @@ namespace OptimaEE.Tests
     public class ServerFixture : IDisposable
     {
         public OptimaServerStandIn.ServeurOptima Serveur { get; }
-        public string Host { get; }
         public string Scheme { get; }
 
         public ServerFixture()
@@ -28,9 +27,9 @@ namespace OptimaEE.Tests
             string dossier = Path.Combine(Path.GetTempPath(), "optima-tests-" + Guid.NewGuid().ToString("N"));
             Serveur = new OptimaServerStandIn.ServeurOptima(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json"), dossier);
             Serveur.Demarrer(port);
-            Host = "127.0.0.1:" + port;
-            Scheme = OptimaEEContext.Api.InitializeHost(Host);
-            OptimaEEContext.Host = Host;
+            string host = "127.0.0.1:" + port;
+            Scheme = OptimaEEContext.Api.InitializeHost(host);
+            OptimaEEContext.Host = host;
             OptimaEEContext.HostName = "127.0.0.1";
             OptimaEEContext.Scheme = Scheme;
         }
