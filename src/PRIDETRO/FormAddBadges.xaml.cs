@@ -192,6 +192,7 @@ namespace PRIDETRO
         {
             if (decimalUpDownPremierBadge.Value.HasValue)
                 VérifierNumérosSaisis();
+            GérerBoutonOK();
         }
 
         private void decimalUpDownQuantité_ValueChanged(object sender,
@@ -199,6 +200,7 @@ namespace PRIDETRO
         {
             if (decimalUpDownQuantité.Value.HasValue)
                 VérifierNumérosSaisis();
+            GérerBoutonOK();
         }
 
         private void VérifierNumérosSaisis()

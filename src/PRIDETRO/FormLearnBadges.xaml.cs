@@ -158,7 +158,7 @@ namespace PRIDETRO
                     {
                         if (sociétéSélectionnée.EstSélectionnée)
                         {
-                            if (plage.SociétésId.Contains(sociétéSélectionnée.SocieteId)) plagesFiltrées.Add(plage);
+                            if (plage.SociétésId.Contains(sociétéSélectionnée.SocieteId) && !plagesFiltrées.Contains(plage)) plagesFiltrées.Add(plage);
                         }
                     }
                 }

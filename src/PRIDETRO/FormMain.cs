@@ -44,7 +44,6 @@ namespace PRIDETRO
         private bool forceClosing = false;
         private List<SelectItem> imprimantes = new List<SelectItem>();
         private List<ChampInfo> champInfos = new List<ChampInfo>();
-        private FormLogin formLogin = new FormLogin();
         private Pagination pagination = new Pagination() { SortBy = new string[] { "nom", "prenom" }, RowsPerPage = 50 };
         private static string term = "";
         private static int page = 0;
@@ -422,13 +421,13 @@ namespace PRIDETRO
 
         private void Refresh(bool isSearch)
         {
+            // Skips a search when the same non-empty search text and the same page were
+            // already fetched. Both fields are static, so the check also covers other
+            // instances of this window in the process. On the first load (term "" and page 0)
+            // the fetch always runs.
+            if (isSearch && term != "" && term == this.textBoxSearch.Text && page != 0 && page == pagination.Page) return;
             try
             {
-                // Skips the reload when the same non-empty search text and the same page were
-                // already fetched. Both fields are static, so the check also covers other
-                // instances of this window in the process. On the first load (term "" and page 0)
-                // the fetch always runs.
-                if (term != "" && term == this.textBoxSearch.Text && page != 0 && page == pagination.Page) return;
                 this.mutexBadges.WaitOne();
                 term = textBoxSearch.Text;
                 page = pagination.Page;
@@ -742,8 +741,8 @@ namespace PRIDETRO
                     }
                     else if (firstFingerPrint && enrolment.Template != null && fingerId == 0)
                     {
-                        // For the encoding panel, the first template fills slot 1 and the second
-                        // fills slot 2. When both slots are full, the template is dropped, and
+                        // For the encoding panel, the template fills slot 1 when it is empty, else
+                        // slot 2. When both slots are full, the template is dropped, and
                         // fingerEncoder_MouseUp already stops a third capture.
                         firstFingerPrint = false;
                         //Enrégistrer
@@ -752,7 +751,7 @@ namespace PRIDETRO
                             BadgeNumber = badgeSelected.BadgeNumber,
                             Template = enrolment.Template
                         };
-                        if (badgeEncoder.FingerPrint1 == null && badgeEncoder.FingerPrint2 == null)
+                        if (badgeEncoder.FingerPrint1 == null)
                         {
                             badgeEncoder.FingerPrint1 = fingerRT485;
                             this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
@@ -763,7 +762,7 @@ namespace PRIDETRO
                                 buttonDemarrerEncodage.Background = (System.Windows.Media.Brush)brushConverter.ConvertFrom("#FFFF3C00");
                             }));
                         }
-                        else if (badgeEncoder.FingerPrint1 != null && badgeEncoder.FingerPrint2 == null)
+                        else if (badgeEncoder.FingerPrint2 == null)
                         {
                             badgeEncoder.FingerPrint2 = fingerRT485;
                             this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
@@ -1289,7 +1288,7 @@ namespace PRIDETRO
                         BadgeNumber = badgeSelected.BadgeNumber,
                         Template = Encoding.Default.GetBytes(File.ReadAllText(Tools.StrCommonApplicationData + "fingerPrint\\Enrol.sag", Encoding.Default))
                     };
-                    if (badgeEncoder.FingerPrint1 == null && badgeEncoder.FingerPrint2 == null)
+                    if (badgeEncoder.FingerPrint1 == null)
                     {
                         badgeEncoder.FingerPrint1 = finger;
                         this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
@@ -1300,7 +1299,7 @@ namespace PRIDETRO
                             buttonDemarrerEncodage.Background = (System.Windows.Media.Brush)brushConverter.ConvertFrom("#FFFF3C00");
                         }));
                     }
-                    else if (badgeEncoder.FingerPrint1 != null && badgeEncoder.FingerPrint2 == null)
+                    else if (badgeEncoder.FingerPrint2 == null)
                     {
                         badgeEncoder.FingerPrint2 = finger;
                         this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(

@@ -1,8 +1,10 @@
 // Stand-in for the USB card encoder's driver library (a device that cannot be had here).
 // Demarrer reports the encoder connected and starts watching the file "encodeur-carte.txt" in
 // the working folder: writing a serial number (decimal) into it presents that card, which is
-// reported through onLectureCarte and kept in NumeroSerie. EnvoyerCommande asks onEcritureCarte
-// whether the card may be written and, when it may, reports progress up to 100 then Fini.
+// reported through onLectureCarte and kept in NumeroSerie. Deleting the file stands for the card
+// taken away and reports AttenteCarte through onChangementEtat. EnvoyerCommande asks
+// onEcritureCarte whether the card may be written and, when it may, reports progress up to 100
+// then Fini.
 // Nothing is written to any card.
 using System;
 using System.IO;
@@ -79,6 +81,7 @@ namespace EncodeurUSB
             watcher = new FileSystemWatcher(dossier, FichierCarte) { NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.FileName };
             watcher.Changed += (s, e) => PresenterCarte(e.FullPath);
             watcher.Created += (s, e) => PresenterCarte(e.FullPath);
+            watcher.Deleted += (s, e) => onChangementEtat?.Invoke(Etat.AttenteCarte);
             watcher.EnableRaisingEvents = true;
             onChangementEtat?.Invoke(Etat.Connecte);
         }
