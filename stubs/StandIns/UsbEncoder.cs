@@ -2,9 +2,9 @@
 // Demarrer reports the encoder connected and starts watching the file "encodeur-carte.txt" in
 // the working folder: writing a serial number (decimal) into it presents that card, which is
 // reported through onLectureCarte and kept in NumeroSerie. Deleting the file stands for the card
-// taken away and reports AttenteCarte through onChangementEtat. EnvoyerCommande asks
-// onEcritureCarte whether the card may be written and, when it may, reports progress up to 100
-// then Fini.
+// taken away and reports AttenteCarte through onChangementEtat; the next card presented reports
+// Connecte again before it is read. EnvoyerCommande asks onEcritureCarte whether the card may be
+// written and, when it may, reports progress up to 100 then Fini.
 // Nothing is written to any card.
 using System;
 using System.IO;
@@ -72,6 +72,7 @@ namespace EncodeurUSB
         public const string FichierCarte = "encodeur-carte.txt";
 
         private FileSystemWatcher watcher;
+        private bool carteRetirée;
 
         public long NumeroSerie { get; private set; }
 
@@ -81,7 +82,7 @@ namespace EncodeurUSB
             watcher = new FileSystemWatcher(dossier, FichierCarte) { NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.FileName };
             watcher.Changed += (s, e) => PresenterCarte(e.FullPath);
             watcher.Created += (s, e) => PresenterCarte(e.FullPath);
-            watcher.Deleted += (s, e) => onChangementEtat?.Invoke(Etat.AttenteCarte);
+            watcher.Deleted += (s, e) => { carteRetirée = true; onChangementEtat?.Invoke(Etat.AttenteCarte); };
             watcher.EnableRaisingEvents = true;
             onChangementEtat?.Invoke(Etat.Connecte);
         }
@@ -100,6 +101,11 @@ namespace EncodeurUSB
             try { texte = File.ReadAllText(chemin).Trim(); }
             catch (IOException) { return; }
             if (!long.TryParse(texte, out numero)) return;
+            if (carteRetirée)
+            {
+                carteRetirée = false;
+                onChangementEtat?.Invoke(Etat.Connecte);
+            }
             NumeroSerie = numero;
             onLectureCarte?.Invoke(numero);
         }
