@@ -135,10 +135,10 @@ namespace OptimaServerStandIn
             if (!EstAutorise(requete)) return Statut(401);
 
             string[] s = route.Split('/');
-            if (s[0] == "optimaClient" && s.Length > 2 && s[1] == "encodEnrol") return Badges(methode, s, texte);
+            if (s[0] == "optimaClient" && s.Length > 2 && s[1] == "encodEnrol") return Badges(s, texte);
             if (route.StartsWith("optimaClient/resources/badge/") && methode == "DELETE")
                 return Json(Donnees.Badges.RemoveAll(b => b.BadgeNumber == long.Parse(s[3])) > 0);
-            if (route.StartsWith("optimaClient/printModele")) return Modeles(methode, s, texte);
+            if (route.StartsWith("optimaClient/printModele")) return Modeles(s, texte);
             if (route == "optimaClient/installation/backup/startBackup") return DemarrerSauvegarde();
             if (route == "optimaClient/installation/backup/list")
                 return Json(new { Backups = Donnees.Sauvegardes.Where(x => File.Exists(Path.Combine(DossierTravail, "sauvegardes", x.Name))) });
@@ -203,7 +203,7 @@ namespace OptimaServerStandIn
 
         private Badge Trouver(long numero) => Donnees.Badges.FirstOrDefault(b => b.BadgeNumber == numero);
 
-        private Reponse Badges(string methode, string[] s, string texte)
+        private Reponse Badges(string[] s, string texte)
         {
             switch (s[2])
             {
@@ -307,7 +307,7 @@ namespace OptimaServerStandIn
             };
         }
 
-        private Reponse Modeles(string methode, string[] s, string texte)
+        private Reponse Modeles(string[] s, string texte)
         {
             if (s.Length == 2) return Json(Donnees.Modeles);
             switch (s[2])
