@@ -204,7 +204,7 @@ namespace PRIDETRO
                 OpenFileDialog fldiag = new OpenFileDialog();
                 fldiag.InitialDirectory = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 fldiag.FileName = Application.ProductName + "(.bmp,Gif,JPEG)";
-                fldiag.Filter = "Image (*.bmp,Gif,JPEG)|*.jpg;*.gif;*.jpeg;*.bmp,*.png|Tout Fichiers (*.*)|*.*";
+                fldiag.Filter = "Image (*.bmp,Gif,JPEG)|*.jpg;*.gif;*.jpeg;*.bmp;*.png|Tout Fichiers (*.*)|*.*";
                 fldiag.FilterIndex = 1;
                 fldiag.CheckFileExists = false;
 
@@ -214,10 +214,10 @@ namespace PRIDETRO
                     {
                         if (fldiag.FileName != null)
                         {
-                            // The file is opened once only to check that it decodes as an image.
-                            // Both branches store the full path in imageFond, and only the short
-                            // name is returned.
-                            FileStream fs = new FileStream(fldiag.FileName, FileMode.Open);
+                            // The file is read once, and closed at once, only to check that it
+                            // decodes as an image. Both branches store the full path in imageFond,
+                            // and only the short name is returned.
+                            MemoryStream fs = new MemoryStream(File.ReadAllBytes(fldiag.FileName));
                             Image sourceimage = Image.FromStream(fs);
                             if (EstLogo)
                             {
@@ -237,8 +237,10 @@ namespace PRIDETRO
                         return "";
                     }
                 }
-                catch (Exception)
-                { }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
             }
             catch (Exception e)
             {
@@ -253,9 +255,7 @@ namespace PRIDETRO
             {
                 MemoryStream mstmp = new MemoryStream();
                 img.Save(mstmp, ImageFormat.Jpeg);
-                // GetBuffer returns the whole internal buffer, which can be longer than the
-                // written JPEG data.
-                byte[] retVal = mstmp.GetBuffer();
+                byte[] retVal = mstmp.ToArray();
                 return retVal;
             }
             catch (Exception)
@@ -401,7 +401,8 @@ namespace PRIDETRO
             {
                 var task = _uploadService.UploadUpdate(tabImage, name, "jpg", "modele");
 
-                task.ContinueWith(async t => await t, TaskContinuationOptions.OnlyOnRanToCompletion);
+                // A failed upload is reported once it ends; the template is saved meanwhile.
+                task.ContinueWith(t => { if (t.Status != TaskStatus.RanToCompletion || !t.Result) MessageBox.Show("Erreur de transfert de l'image " + name, resources.GetString("str_erreur"), MessageBoxButtons.OK, MessageBoxIcon.Error); });
             }
             catch (Exception ex)
             {
@@ -463,16 +464,10 @@ namespace PRIDETRO
                         if (outInt < 0)
                             outInt = outInt * (-1);
 
-                        // The stored colour is an integer written in hexadecimal without padding,
-                        // so short results are padded to reach a form FromHtml accepts. For
-                        // example, 255 gives "#ff", which becomes "#ffffff", and 4095 gives
-                        // "#fff", which becomes "#fffff" plus "ff". Negative values are first made
-                        // positive.
-                        String codeRGB = "#" + String.Format("{0:x}", outInt);
-                        if (!(codeRGB.Length > 3))
-                            codeRGB = codeRGB + "ffff";
-                        else if (!(codeRGB.Length > 5))
-                            codeRGB = codeRGB + "ff";
+                        // The stored colour is an RGB integer, written as six hex digits with
+                        // leading zeros for FromHtml. For example, 255 gives "#0000ff" and 65280
+                        // gives "#00ff00". Negative values are first made positive.
+                        String codeRGB = "#" + String.Format("{0:x6}", outInt);
 
                         Color FondEtiquette = ColorTranslator.FromHtml(codeRGB);
                         panelModele.BackColor = FondEtiquette;
@@ -571,13 +566,13 @@ namespace PRIDETRO
                     break;
                 }
             }
-            // Coordinates are stored with "." as the decimal separator and are turned into ",";
-            // this parse only succeeds under a culture that uses a comma as its decimal separator.
-            // The fractional part is dropped by the cast, so "12.7" becomes 12.
-            usr.Left =(int)float.Parse(element.Element("x").Value.Replace(".", ","));
-            usr.Top = (int)float.Parse(element.Element("y").Value.Replace(".", ","));
-            usr.Width = (int)float.Parse(element.Element("width").Value.Replace(".", ","));
-            usr.Height = (int)float.Parse(element.Element("height").Value.Replace(".", ","));
+            // Coordinates are stored with "." as the decimal separator, which the invariant culture
+            // reads on any system. The fractional part is dropped by the cast, so "12.7" becomes
+            // 12.
+            usr.Left =(int)float.Parse(element.Element("x").Value, System.Globalization.CultureInfo.InvariantCulture);
+            usr.Top = (int)float.Parse(element.Element("y").Value, System.Globalization.CultureInfo.InvariantCulture);
+            usr.Width = (int)float.Parse(element.Element("width").Value, System.Globalization.CultureInfo.InvariantCulture);
+            usr.Height = (int)float.Parse(element.Element("height").Value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private void RefreshPictureBoxQRCode(XElement element)
@@ -593,10 +588,10 @@ namespace PRIDETRO
                     break;
                 }
             }
-            usr.Left = (int)float.Parse(element.Element("x").Value.Replace(".", ","));
-            usr.Top = (int)float.Parse(element.Element("y").Value.Replace(".", ","));
-            usr.Width = (int)float.Parse(element.Element("width").Value.Replace(".", ","));
-            usr.Height = (int)float.Parse(element.Element("height").Value.Replace(".", ","));
+            usr.Left = (int)float.Parse(element.Element("x").Value, System.Globalization.CultureInfo.InvariantCulture);
+            usr.Top = (int)float.Parse(element.Element("y").Value, System.Globalization.CultureInfo.InvariantCulture);
+            usr.Width = (int)float.Parse(element.Element("width").Value, System.Globalization.CultureInfo.InvariantCulture);
+            usr.Height = (int)float.Parse(element.Element("height").Value, System.Globalization.CultureInfo.InvariantCulture);
         }
         private void RefreshElement(ElementModel elementModel)
         {
@@ -678,11 +673,7 @@ namespace PRIDETRO
                 {
                     if (elementModel.elementLabel.backgroundColor != "")
                     {
-                        String codeRGB = "#" + string.Format("{0:x}", long.Parse(elementModel.elementLabel.backgroundColor));
-                        if (!(codeRGB.Length > 3))
-                            codeRGB = codeRGB + "ffff";
-                        else if (!(codeRGB.Length > 5))
-                            codeRGB = codeRGB + "ff";
+                        String codeRGB = "#" + string.Format("{0:x6}", long.Parse(elementModel.elementLabel.backgroundColor));
 
                         Color FondEtiquette = ColorTranslator.FromHtml(codeRGB);
                         control.BackColor = FondEtiquette;
@@ -691,9 +682,7 @@ namespace PRIDETRO
                     // text colour.
                     if (elementModel.elementLabel.color != "" && elementModel.elementLabel.color != "000")
                     {
-                        String codeRGB = "#" + String.Format("{0:x}", long.Parse(elementModel.elementLabel.color));
-                        if (!(codeRGB.Length > 3)) codeRGB = codeRGB + "ffff";
-                        else if (!(codeRGB.Length > 5)) codeRGB = codeRGB + "ff";
+                        String codeRGB = "#" + String.Format("{0:x6}", long.Parse(elementModel.elementLabel.color));
                         Color codeCouleurForecolor = ColorTranslator.FromHtml(codeRGB);
                         control.labelText.ForeColor = codeCouleurForecolor;
                     }
@@ -718,10 +707,15 @@ namespace PRIDETRO
             var myRequest = (HttpWebRequest)WebRequest.Create(url);
 
             myRequest.AllowWriteStreamBuffering = true;
-            // The caller owns the returned response stream. The response is never closed here, and
-            // Image.FromStream needs the stream to stay open for the image's lifetime.
-            var myResponse = (HttpWebResponse)myRequest.GetResponse();
-            return myResponse.GetResponseStream();
+            // The image is copied into memory and the response closed, so no connection stays
+            // held; Image.FromStream keeps the returned copy for the image's lifetime.
+            using (var myResponse = (HttpWebResponse)myRequest.GetResponse())
+            {
+                var copie = new MemoryStream();
+                myResponse.GetResponseStream().CopyTo(copie);
+                copie.Position = 0;
+                return copie;
+            }
         }
 
         private void dataGridViewInfos_MouseDown(object sender, MouseEventArgs e)
@@ -732,11 +726,10 @@ namespace PRIDETRO
 
             if (liaison != null)
             {
-                // DoDragDrop blocks until the drop ends; the selection is assigned only
-                // afterwards. The drop handler relies on the value left by an earlier event. This
-                // same handler is also wired to MouseUp.
-                dataGridView.DoDragDrop(liaison, DragDropEffects.All);
+                // DoDragDrop blocks until the drop ends, so the selection is assigned first for
+                // the drop handler to read. This same handler is also wired to MouseUp.
                 objetSélectionné = liaison;
+                dataGridView.DoDragDrop(liaison, DragDropEffects.All);
             }
         }
 
@@ -749,9 +742,9 @@ namespace PRIDETRO
         {
             try
             {
-                // e.X and e.Y are screen coordinates and are passed on without conversion;
-                // positions off the panel fall back to (9, 12) in AjoutControle.
-                Point mouseMove = new Point(e.X, e.Y);
+                // e.X and e.Y are screen coordinates, turned into the panel's own; positions off
+                // the panel fall back to (9, 12) in AjoutControle.
+                Point mouseMove = panelModele.PointToClient(new Point(e.X, e.Y));
 
                 AjoutControle(mouseMove);
             }
@@ -802,7 +795,11 @@ namespace PRIDETRO
             // The button toggles: when a background is set it clears it, and otherwise it opens
             // the file picker.
             if (txtFond.Text != "")
+            {
+                // The picked file is forgotten too, so it is neither shown again nor uploaded.
+                imageFond = null;
                 txtFond.Text = "";
+            }
             else
             {
                 string chemin = ChargementFile(false);

@@ -57,6 +57,7 @@ namespace PRIDETRO
             if (Pnl != null) this.Controls.Remove(Pnl);
             this.Pnl = new Panel();
             RefreshModel(objets);
+            this.Controls.Add(Pnl);
             // The control takes the card size that RefreshModel set through EstChangerOrientation.
             this.Width = Pnl.Width;
             this.Height = Pnl.Height;
@@ -123,17 +124,21 @@ namespace PRIDETRO
             return infosComplémentaire;
         }
         /// <summary>
-        /// The caller owns the returned response stream. Image.FromStream needs that stream to stay
-        /// open for the image's lifetime.
+        /// Returns an in-memory copy of the image and closes the response, so no connection stays
+        /// held. Image.FromStream keeps that copy for the image's lifetime.
         /// </summary>
         public Stream GetBitmapImage(string url)
         {
             var bitmapRequest = (HttpWebRequest)WebRequest.Create(url);
             bitmapRequest.AllowWriteStreamBuffering = true;
 
-            var bitmapResponse = (HttpWebResponse)bitmapRequest.GetResponse();
-
-            return bitmapResponse.GetResponseStream();
+            using (var bitmapResponse = (HttpWebResponse)bitmapRequest.GetResponse())
+            {
+                var copie = new MemoryStream();
+                bitmapResponse.GetResponseStream().CopyTo(copie);
+                copie.Position = 0;
+                return copie;
+            }
         }
         /// <summary>
         /// The parameter hides the static field of the same name. An empty string falls back to the
@@ -238,15 +243,9 @@ namespace PRIDETRO
                         if (color < 0)
                             color = color * -1;
 
-                        // The hex string is padded to 7 characters for FromHtml. For example, 255
-                        // gives "#ff", which becomes "#ffffff", and 4095 gives "#fff", which
-                        // becomes "#fffff".
-                        string colorHex = "#" + String.Format("{0:x}", color);
-
-                        if (colorHex.Length <= 3)
-                            colorHex = colorHex + "ffff";
-                        else if (colorHex.Length <= 5)
-                            colorHex = colorHex + "ff";
+                        // The RGB value is written as six hex digits with leading zeros for
+                        // FromHtml. For example, 255 gives "#0000ff" and 65280 gives "#00ff00".
+                        string colorHex = "#" + String.Format("{0:x6}", color);
 
                         Color c = ColorTranslator.FromHtml(colorHex);
                         Pnl.BackColor = c;
@@ -342,12 +341,12 @@ namespace PRIDETRO
         {
             PictureBox pictureBox = new PictureBox();
 
-            // Replacing "." with "," assumes the current culture uses a comma as its decimal
-            // separator. The float value is truncated toward zero when cast to int.
-            pictureBox.Left = (int)float.Parse(element.Element("x").Value.Replace(".", ","));
-            pictureBox.Top = (int)float.Parse(element.Element("y").Value.Replace(".", ","));
-            pictureBox.Width = (int)float.Parse(element.Element("width").Value.Replace(".", ","));
-            pictureBox.Height = (int)float.Parse(element.Element("height").Value.Replace(".", ","));
+            // Coordinates are stored with "." as the decimal separator, read with the invariant
+            // culture. The float value is truncated toward zero when cast to int.
+            pictureBox.Left = (int)float.Parse(element.Element("x").Value, System.Globalization.CultureInfo.InvariantCulture);
+            pictureBox.Top = (int)float.Parse(element.Element("y").Value, System.Globalization.CultureInfo.InvariantCulture);
+            pictureBox.Width = (int)float.Parse(element.Element("width").Value, System.Globalization.CultureInfo.InvariantCulture);
+            pictureBox.Height = (int)float.Parse(element.Element("height").Value, System.Globalization.CultureInfo.InvariantCulture);
 
             // A photo that is missing or fails to download still leaves an empty box of the right
             // size on the card.
@@ -367,16 +366,18 @@ namespace PRIDETRO
         {
             PictureBox pictureBox = new PictureBox();
 
-            pictureBox.Left = (int)float.Parse(element.Element("x").Value.Replace(".", ","));
-            pictureBox.Top = (int)float.Parse(element.Element("y").Value.Replace(".", ","));
-            pictureBox.Width = (int)float.Parse(element.Element("width").Value.Replace(".", ","));
-            pictureBox.Height = (int)float.Parse(element.Element("height").Value.Replace(".", ","));
+            pictureBox.Left = (int)float.Parse(element.Element("x").Value, System.Globalization.CultureInfo.InvariantCulture);
+            pictureBox.Top = (int)float.Parse(element.Element("y").Value, System.Globalization.CultureInfo.InvariantCulture);
+            pictureBox.Width = (int)float.Parse(element.Element("width").Value, System.Globalization.CultureInfo.InvariantCulture);
+            pictureBox.Height = (int)float.Parse(element.Element("height").Value, System.Globalization.CultureInfo.InvariantCulture);
 
             try
             {
                 // The QR code is generated from the badge number. Any failure leaves the box
                 // blank.
                 pictureBox.BackgroundImage = (Image)GeneratorQRCode(this.badge.BadgeNumber.ToString(), pictureBox.Height);
+                // The generated bitmap is larger than the box, so it is scaled down to fit.
+                pictureBox.BackgroundImageLayout = ImageLayout.Zoom;
             }
             catch { }
 
@@ -446,8 +447,9 @@ namespace PRIDETRO
                         }
                         else
                         {
+                            // Without a listed field, the caption stored with the element is shown.
                             if (elementModel.elementLabel.EstAffichage == 1)
-                                labelNew.Text = champInfo.Libelle;
+                                labelNew.Text = elementModel.libelle;
                         }
                         break;
                 }
@@ -502,14 +504,9 @@ namespace PRIDETRO
 
                     if (elementModel.elementLabel.backgroundColor != "")
                     {
-                        // Uses the same hex padding as the panel background colour. A value of 0
-                        // gives "#0", which becomes "#0ffff".
-                        string colorHex = "#" + String.Format("{0:x}", long.Parse(elementModel.elementLabel.backgroundColor));
-
-                        if (colorHex.Length <= 3)
-                            colorHex = colorHex + "ffff";
-                        else if (colorHex.Length <= 5)
-                            colorHex = colorHex + "ff";
+                        // Uses the same six-digit hex form as the panel background colour. A value
+                        // of 0 gives "#000000".
+                        string colorHex = "#" + String.Format("{0:x6}", long.Parse(elementModel.elementLabel.backgroundColor));
 
                         Color c = ColorTranslator.FromHtml(colorHex);
                         labelNew.BackColor = c;
@@ -517,12 +514,7 @@ namespace PRIDETRO
 
                     if (elementModel.elementLabel.color != "" && elementModel.elementLabel.color != "000")
                     {
-                        string colorHex = "#" + String.Format("{0:x}", long.Parse(elementModel.elementLabel.color));
-
-                        if (colorHex.Length <= 3)
-                            colorHex = colorHex + "ffff";
-                        else if (colorHex.Length <= 5)
-                            colorHex = colorHex + "ff";
+                        string colorHex = "#" + String.Format("{0:x6}", long.Parse(elementModel.elementLabel.color));
 
                         Color c = ColorTranslator.FromHtml(colorHex);
                         labelNew.ForeColor = c;
