@@ -51,7 +51,8 @@ namespace PRIDETRO
 
         private void textBoxHost_KeyUp(object sender, KeyEventArgs e)
         {
-            if (e.Key == System.Windows.Input.Key.Return)
+            // Enter saves only when Save itself is enabled, so an empty host is never saved.
+            if (e.Key == System.Windows.Input.Key.Return && buttonSave.IsEnabled)
                 ValiderFormulaire();
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -87,7 +88,8 @@ namespace PRIDETRO
 
         private void Connexion()
         {
-            int possibleUserId = int.Parse(comboBoxUser.SelectedValue.ToString());
+            // An empty list leaves no selected value, which gives id 0.
+            int possibleUserId = Convert.ToInt32(comboBoxUser.SelectedValue);
             try
             {
                 Utilisateur user = _loginService.Login(
@@ -104,8 +106,9 @@ namespace PRIDETRO
             }
             catch (TwoFactorVerificationException)
             {
-                // Verification continues with the id selected in the list.
-                UserVerification fm = new UserVerification(possibleUserId);
+                // Verification continues with the id selected in the list or, in manual login, with
+                // the id of the listed user bearing the typed name.
+                UserVerification fm = new UserVerification(enableManualLogin ? Convert.ToInt32(comboBoxUser.Items.OfType<SelectItem>().FirstOrDefault(u => u.Text == textBlockUser.Text)?.Value) : possibleUserId);
                 fm.Show();
                 this.Close();
             }

@@ -42,6 +42,8 @@ namespace PRIDETRO
         private List<Badge> badges;
         private List<PrintModel> modeles;
         private bool forceClosing = false;
+        // Set once the window is closed; it ends the installation polling loop.
+        private bool estFermée = false;
         private List<SelectItem> imprimantes = new List<SelectItem>();
         private List<ChampInfo> champInfos = new List<ChampInfo>();
         private Pagination pagination = new Pagination() { SortBy = new string[] { "nom", "prenom" }, RowsPerPage = 50 };
@@ -81,6 +83,7 @@ namespace PRIDETRO
                 this.utilisateurConnecté = utilisateurConnecté;
                 menuOutils.Visibility = utilisateurConnecté.ProfilId == 1 ? Visibility.Visible : Visibility.Collapsed;
                 this.Closing += FormMain_Closing;
+                this.Closed += (s, e) => estFermée = true;
                 this.listBoxbadges.SelectionChanged += listBoxbadges_Selected;
                 this.comboBoxActionEncodeur.SelectionChanged += comboBoxActionEncodeur_SelectedIndexChanged;
                 _installationModel = new OPTIMA_EE.Service.InstallationService(OPTIMA_EE.OptimaEEContext.Api).GetModel();
@@ -100,11 +103,10 @@ namespace PRIDETRO
                     try
                     {
                         bool wasInUpdate = false;
-                        while (true)
+                        while (!estFermée)
                         {
-                            // Polls the installation state every 2 seconds on a worker thread. The
-                            // loop has no exit condition, so it runs for the life of the process,
-                            // and any exception ends it silently.
+                            // Polls the installation state every 2 seconds on a worker thread until
+                            // this window is closed; any exception ends it silently.
                             System.Threading.Thread.Sleep(2000);
                             var installationInfo = new OPTIMA_EE.Service.InstallationService(OPTIMA_EE.OptimaEEContext.Api).GetModel();
                             // The overlay is shown again on every poll while an update runs. It is
@@ -651,11 +653,9 @@ namespace PRIDETRO
                 comboBoxImprimantes.DisplayMemberPath = "Text";
                 comboBoxImprimantes.SelectedValuePath = "Value";
                 var defaultPrint = PanelModel.getDefaultPrint();
-                // Single throws when the saved default printer is not among the installed
-                // printers. The catch below then stops the rest of this method, so the model list
-                // is not filled.
+                // A saved default printer that is no longer installed leaves no printer selected.
                 if (defaultPrint != "")
-                    comboBoxImprimantes.SelectedItem = imprimantes.Single(x => x.Text == defaultPrint);
+                    comboBoxImprimantes.SelectedItem = imprimantes.SingleOrDefault(x => x.Text == defaultPrint);
                 else
                     comboBoxImprimantes.SelectedIndex = 0;
 
@@ -803,8 +803,9 @@ namespace PRIDETRO
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                TraceErreur.TracerErreur(ex);
             }
         }
 
@@ -1008,10 +1009,10 @@ namespace PRIDETRO
                         CodeInstallation = _installationModel.CodeInstallation
                     };
                     var secteurInitial = Tools.GetConfigByKey("droitsSecteur");
-                    // A missing "droitsSecteur" value or a value of 0 turns the no-rights sector
-                    // option off. A non-numeric value throws here, before the try below, and the
-                    // outer catch then cancels the whole command.
-                    commande.IsSecteureCarteSansDroits = secteurInitial != null && int.Parse(secteurInitial) != 0;
+                    // A missing or empty "droitsSecteur" value or a value of 0 turns the no-rights
+                    // sector option off. A non-numeric value throws here, before the try below, and
+                    // the outer catch then cancels the whole command.
+                    commande.IsSecteureCarteSansDroits = !string.IsNullOrEmpty(secteurInitial) && int.Parse(secteurInitial) != 0;
                     if (commande.IsSecteureCarteSansDroits)
                     {
                         try
@@ -1751,7 +1752,7 @@ namespace PRIDETRO
             catch { }
             finally
             {
-                formLearnBadges = null;
+                formModifyIdBadge = null;
             }
         }
 

@@ -262,6 +262,9 @@ namespace PRIDETRO
                     this.badge.DateDebutValidite = DateTime.ParseExact(this.dateTimePickerDebutValidite.Text, this.dateTimePickerDebutValidite.FormatString,provider);
                     this.badge.DateFinValidite = DateTime.ParseExact(this.dateTimePickerFinValidite.Text, this.dateTimePickerFinValidite.FormatString,provider);
                 }
+                // Both dates cleared: the period is saved as none, DateTime.MinValue as on load.
+                else if (this.dateTimePickerDebutValidite.Text == "" && this.dateTimePickerFinValidite.Text == "")
+                    this.badge.DateDebutValidite = this.badge.DateFinValidite = DateTime.MinValue;
                 // DialogResult is set only when the update succeeds. Otherwise the dialog stays
                 // open, but the badge object passed in already holds the edited fields.
                 if (_badgeService.UpdateBadge(badge))

@@ -106,18 +106,17 @@ namespace PRIDETRO
                     //Lecture du fichier config.ini
                     try
                     {
-                        // Lines starting with "[" are section headers and are skipped. Every other
-                        // line must contain "=", or indexing configs[1] throws and the host editor
-                        // opens. A key seen twice makes Add throw the same way.
+                        // Lines starting with "[" are section headers and are skipped, and so are
+                        // lines without "=". A key seen twice makes Add throw, and the host editor
+                        // opens.
                         string[] configValue = File.ReadAllLines(Tools.StrCommonApplicationData + "config.ini");
                         Config = new Dictionary<String, String>();
                         foreach (String value in configValue)
                         {
-                            if (!value.StartsWith("["))
+                            if (!value.StartsWith("[") && value.Contains("="))
                             {
-                                // Only the first two pieces are kept, so in "k=a=b" the value is
-                                // "a".
-                                String[] configs = value.Split('=');
+                                // Split at the first "=" only, so in "k=a=b" the value is "a=b".
+                                String[] configs = value.Split(new[] { '=' }, 2);
                                 Config.Add(configs[0], configs[1]);
                             }
                         }

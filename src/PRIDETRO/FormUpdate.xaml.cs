@@ -43,11 +43,11 @@ namespace PRIDETRO
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                 Task<bool> task = _uploadService.UpdateMAJ(filePath, fileName);
 
-                // Runs only when UpdateMAJ completes without fault or cancellation; Result is then
-                // its bool.
+                // Runs however UpdateMAJ ends; a fault or a cancellation is reported as a failed
+                // update.
                 task.ContinueWith(t =>
                 {
-                    if (task.Result == true)
+                    if (t.Status == TaskStatus.RanToCompletion && task.Result == true)
                     {
                         // The continuation does not run on the UI thread, so controls are touched
                         // through Dispatcher.Invoke.
@@ -74,7 +74,7 @@ namespace PRIDETRO
                             ));
                     }
                     Thread.Sleep(1000);
-                }, TaskContinuationOptions.OnlyOnRanToCompletion);
+                });
             });
         }
 

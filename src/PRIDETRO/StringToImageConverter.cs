@@ -13,13 +13,14 @@ namespace PRIDETRO
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // A null value throws NullReferenceException here and not the message below. A
-            // relative or malformed string makes the Uri constructor throw.
+            // A null value, or a string that is not an absolute URI, gives no image.
+            if (value == null) return null;
             if (value.GetType() != typeof(String))
             {
                 throw new InvalidOperationException("The value must be a string");
             }
-            return new BitmapImage(new Uri((String)value));
+            Uri uri;
+            return Uri.TryCreate((String)value, UriKind.Absolute, out uri) ? new BitmapImage(uri) : null;
         }
 
         /// <summary>

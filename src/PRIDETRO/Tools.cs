@@ -47,20 +47,16 @@ namespace PRIDETRO
             byte[] b = Encoding.UTF8.GetBytes(value);
             return Convert.ToBase64String(b);
         }
-        /// <summary>
-        /// Encodes with UTF-8 but decodes with UTF-16 (Encoding.Unicode), so these two are not
-        /// inverses of each other.
-        /// </summary>
         public static string base64ToString(string value)
         {
             byte[] b = Convert.FromBase64String(value);
-            string decoded = Encoding.Unicode.GetString(b);
+            string decoded = Encoding.UTF8.GetString(b);
             return decoded;
         }
 
         /// <summary>
-        /// Returns null when the file or key is absent; a line without '=' or a repeated key throws
-        /// from the parsing loop.
+        /// Returns null when the file or key is absent; a line without '=' is skipped, and a
+        /// repeated key throws from the parsing loop.
         /// </summary>
         public static string GetConfigByKey(string key)
         {
@@ -70,11 +66,10 @@ namespace PRIDETRO
                 string[] lignes = File.ReadAllLines(strCommonApplicationData + "config.ini");
                 foreach (string ligne in lignes)
                 {
-                    if (!ligne.StartsWith("["))
+                    if (!ligne.StartsWith("[") && ligne.Contains("="))
                     {
-                        // Values containing '=' are cut at the second '=', since only ss[1] is
-                        // kept.
-                        string[] ss = ligne.Split('=');
+                        // Split at the first '=' only, so a value may itself contain '='.
+                        string[] ss = ligne.Split(new[] { '=' }, 2);
                         lignesConfig.Add(ss[0], ss[1]);
                     }
                 }
@@ -84,7 +79,7 @@ namespace PRIDETRO
         }
 
         /// <summary>
-        /// Any failure, including a missing key, a bad hex value or a malformed line, collapses to
+        /// Any failure, including a missing key, a bad hex value or a repeated key, collapses to
         /// null.
         /// </summary>
         public static long? getConfigHexaByKey(string key)
@@ -97,9 +92,9 @@ namespace PRIDETRO
                     string[] lignes = File.ReadAllLines(strCommonApplicationData + "config.ini");
                     foreach (string ligne in lignes)
                     {
-                        if (!ligne.StartsWith("["))
+                        if (!ligne.StartsWith("[") && ligne.Contains("="))
                         {
-                            string[] ss = ligne.Split('=');
+                            string[] ss = ligne.Split(new[] { '=' }, 2);
                             lignesConfig.Add(ss[0], ss[1]);
                         }
                     }

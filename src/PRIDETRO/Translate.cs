@@ -69,9 +69,8 @@ namespace PRIDETRO
 
                 foreach (var v in FindVisualChildren<ComboBox>(form))
                 {
-                    // Casts every item to ComboBoxItem, so a combo bound to plain data throws here
-                    // and ends the whole pass.
-                    foreach (ComboBoxItem cbi in v.Items)
+                    // Only ComboBoxItem entries carry a tag; items bound from data are skipped.
+                    foreach (ComboBoxItem cbi in v.Items.OfType<ComboBoxItem>())
                     {
                         if (cbi.Tag != null)
                             cbi.Content = GetString(cbi.Tag.ToString(), langue);
@@ -104,9 +103,8 @@ namespace PRIDETRO
 
                             if (vv.Items.Count != 0)
                             {
-                                // Foreach casts to MenuItem, so a Separator at this depth throws,
-                                // unlike the level above which skips it.
-                                foreach (MenuItem childItem2 in vv.Items)
+                                // A Separator at this depth is skipped, as at the level above.
+                                foreach (MenuItem childItem2 in vv.Items.OfType<MenuItem>())
                                 {
                                     if (childItem2.Tag != null)
                                         childItem2.Header = GetString(childItem2.Tag.ToString(), langue);
