@@ -1658,16 +1658,15 @@ namespace PRIDETRO
             {
                 if (folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    // The save runs asynchronously. The continuation runs only when the task
-                    // completes normally. A faulted task shows no message and leaves the progress
-                    // bar visible.
+                    // The save runs asynchronously, and the continuation runs however it ends.
                     var downloadResult = _uploadService.Save(folderDialog.SelectedPath);
                     this.pbStatus.Visibility = Visibility.Visible;
                     downloadResult.ContinueWith((t) =>
                     {
-                        // An empty result means the save failed. Otherwise the progress bar is
-                        // hidden after 4 seconds and the chosen folder is opened in Explorer.
-                        if (downloadResult.Result != "")
+                        // A faulted save or an empty result means the save failed. Otherwise the
+                        // progress bar is hidden after 4 seconds and the chosen folder is opened
+                        // in Explorer.
+                        if (t.Status == TaskStatus.RanToCompletion && downloadResult.Result != "")
                         {
                             string path = downloadResult.Result;
                             System.Threading.Thread.Sleep(4000);
@@ -1687,7 +1686,7 @@ namespace PRIDETRO
                         {
                             System.Windows.MessageBox.Show("Save failed", "Error", System.Windows.MessageBoxButton.OK, MessageBoxImage.Error);
                         }
-                    }, TaskContinuationOptions.OnlyOnRanToCompletion);
+                    });
                 }
             }
         }

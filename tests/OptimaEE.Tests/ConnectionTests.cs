@@ -1,7 +1,9 @@
+using System.IO;
 using System.Net;
 using OPTIMA_EE;
 using OPTIMA_EE.Model;
 using OPTIMA_EE.Service;
+using PRIDETRO;
 using Xunit;
 
 namespace OptimaEE.Tests
@@ -18,10 +20,37 @@ namespace OptimaEE.Tests
         }
 
         [Fact]
-        public void HostCheckFallsBackToHttpAndRefusesAnUnreachableHost()
+        public void HostCheckFallsBackToHttpOnlyWhenAllowedAndRefusesAnUnreachableHost()
         {
             Assert.Equal("http://", fixture.Scheme);
             Assert.Throws<WebException>(() => new OptimaApiService().InitializeHost("127.0.0.1:1"));
+
+            Tools.UpdateConfigByKey("autoriserHttp", "0");
+            try
+            {
+                Assert.Throws<WebException>(() => new OptimaApiService().InitializeHost(OptimaEEContext.Host));
+            }
+            finally
+            {
+                Tools.UpdateConfigByKey("autoriserHttp", "1");
+            }
+        }
+
+        [Fact]
+        public void ConfigSkipsLinesWithoutEqualsAndKeepsEqualsInValues()
+        {
+            string fichier = fixture.Config + "config.ini";
+            string avant = File.ReadAllText(fichier);
+            File.WriteAllText(fichier, avant + "\nnote\nrenames=a=b\nbits16=FF\n");
+            try
+            {
+                Assert.Equal("a=b", Tools.GetConfigByKey("renames"));
+                Assert.Equal(255, Tools.getConfigHexaByKey("bits16"));
+            }
+            finally
+            {
+                File.WriteAllText(fichier, avant);
+            }
         }
 
         [Fact]

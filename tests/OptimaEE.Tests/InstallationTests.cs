@@ -46,9 +46,7 @@ namespace OptimaEE.Tests
             string nom = await new UploadService().Save(dossier);
 
             Assert.NotEqual("sauvegarde_20260101_080000_000.json", nom);
-            string fichier = Path.Combine(dossier, nom);
-            for (int i = 0; i < 50 && !(File.Exists(fichier) && new FileInfo(fichier).Length > 0); i++) await Task.Delay(100);
-            Assert.Contains("\"Badges\"", File.ReadAllText(fichier));
+            Assert.Contains("\"Badges\"", File.ReadAllText(Path.Combine(dossier, nom)));
         }
 
         [Fact]

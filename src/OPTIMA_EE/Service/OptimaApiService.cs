@@ -53,6 +53,9 @@ namespace OPTIMA_EE.Service
             }
             catch
             {
+                // Plain http is tried only when config.ini allows it (autoriserHttp=1); otherwise
+                // the https failure stands, so the login never travels unencrypted unasked.
+                if (Tools.GetConfigByKey("autoriserHttp") != "1") throw;
                 try
                 {
                     // Essai en http
@@ -110,9 +113,9 @@ namespace OPTIMA_EE.Service
             }
             catch (Exception e)
             {
+                TraceErreur.TracerErreur(e);
                 if (e.Message.Contains("500"))
                    return default(T);
-                TraceErreur.TracerErreur(e);
                 if (api != "optimaClient/identity/encodEnrol")
                 {
                     OnDeconnexionService?.Invoke(true);

@@ -71,7 +71,7 @@ namespace OPTIMA_EE.Service
             {
                 var uri = new Uri(url);
                 client.Headers.Add("Authorization", OptimaEEContext.Api.GetAuthorizationToken());
-                client.DownloadFileAsync(uri, path + Path.DirectorySeparatorChar + lastBackupName);
+                await client.DownloadFileTaskAsync(uri, path + Path.DirectorySeparatorChar + lastBackupName);
                 return lastBackupName;
             }
         }
