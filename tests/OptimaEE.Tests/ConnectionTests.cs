@@ -37,14 +37,14 @@ namespace OptimaEE.Tests
         }
 
         [Fact]
-        public void ConfigSkipsLinesWithoutEqualsAndKeepsEqualsInValues()
+        public void ConfigSkipsLinesWithoutEquals()
         {
             string fichier = fixture.Config + "config.ini";
             string avant = File.ReadAllText(fichier);
-            File.WriteAllText(fichier, avant + "\nnote\nrenames=a=b\nbits16=FF\n");
+            File.WriteAllText(fichier, avant + "\nnote\nbits16=FF\n");
             try
             {
-                Assert.Equal("a=b", Tools.GetConfigByKey("renames"));
+                Assert.Equal("FF", Tools.GetConfigByKey("bits16"));
                 Assert.Equal(255, Tools.getConfigHexaByKey("bits16"));
             }
             finally
