@@ -43,7 +43,7 @@ namespace OPTIMA_EE
         {
             try
             {
-                Translate translate = new Translate(this, Tools.GetConfigByKey("langue"));
+                new Translate(this, Tools.GetConfigByKey("langue"));
 
                 // labelUpdateBadge and labelUsager are hidden or source labels whose translated
                 // text is reused here.

@@ -37,7 +37,7 @@ namespace PRIDETRO
         {
             try
             {
-                var translate = new Translate(this, Tools.GetConfigByKey("langue"));
+                new Translate(this, Tools.GetConfigByKey("langue"));
                 this.Title = labelAjouterSerieBadges.Content.ToString();
                 sociétés = this._badgeService.GetSociétés();
                 groupeAucunGroupe.GroupeId = 0;

@@ -58,7 +58,7 @@ namespace PRIDETRO
             {
                 // Translation runs first so the hidden labels already hold translated text when
                 // they are reused below as the "no group" caption and as encoder state texts.
-                Translate t = new Translate(this, Tools.GetConfigByKey("langue"));                
+                new Translate(this, Tools.GetConfigByKey("langue"));                
 
                 sociétés = _badgeService.GetSociétés();
                 listBoxSociétés.ItemsSource = sociétés;

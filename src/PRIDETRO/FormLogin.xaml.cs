@@ -65,7 +65,7 @@ namespace PRIDETRO
 
         private void comboBoxLanguage_Change(object sender, SelectionChangedEventArgs e)
         {
-            Translate t = new Translate(this, comboBoxLanguage.SelectedValue.ToString());
+            new Translate(this, comboBoxLanguage.SelectedValue.ToString());
             // The chosen language is applied at once and also saved for the next start.
             Tools.UpdateConfigByKey("langue", comboBoxLanguage.SelectedValue.ToString());
         }

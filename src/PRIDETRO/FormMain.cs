@@ -255,7 +255,7 @@ namespace PRIDETRO
             try
             {
                 this.Title = Title + " - " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version?.ToString();
-                Translate WindowTraduction = new Translate(this, Tools.GetConfigByKey("langue"));
+                new Translate(this, Tools.GetConfigByKey("langue"));
 
                 // Encoder events are wired before Demarrer so that the first state change after
                 // start is not missed.
