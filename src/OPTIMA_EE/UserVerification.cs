@@ -61,7 +61,7 @@ namespace OPTIMA_EE
         {
             try
             {
-                var userData = _loginService.UserVerification(utilisateurId, tbCode.Text.ToString(), Tools.GetConfigByKey("langue"));
+                var userData = _loginService.UserVerification(utilisateurId, tbCode.Text, Tools.GetConfigByKey("langue"));
 
                 FormMain admin = new FormMain(userData);
                 admin.Show();

@@ -453,11 +453,11 @@ namespace PRIDETRO
                     // prefix is added back when the template is saved.
                     txtFond.Text = imageFond_Old.Replace("../SydaZo/modeles/", "");
                 }
-                else if (objets.Attribute("backgroundColor") != null && objets.Attribute("backgroundColor").Value.ToString() != "")
+                else if (objets.Attribute("backgroundColor") != null && objets.Attribute("backgroundColor").Value != "")
                 {
                     int outInt = 0;
-                    bool b = Int32.TryParse(objets.Attribute("backgroundColor").Value.ToString(), out outInt);
-                    backgroundColorFond = objets.Attribute("backgroundColor").Value.ToString();
+                    bool b = Int32.TryParse(objets.Attribute("backgroundColor").Value, out outInt);
+                    backgroundColorFond = objets.Attribute("backgroundColor").Value;
 
                     if (b == true)
                     {
@@ -491,7 +491,7 @@ namespace PRIDETRO
             // The orientation must be applied before the elements are placed. The panel size it
             // sets is what AjoutControle checks drop positions against, and EstChangerOrientation
             // also clamps existing controls.
-            cboOrientation.SelectedIndex = int.Parse(objets.Attribute("orientation").Value.ToString());
+            cboOrientation.SelectedIndex = int.Parse(objets.Attribute("orientation").Value);
             EstChangerOrientation();
             RefreshPanelModele(objets);
 
@@ -637,10 +637,10 @@ namespace PRIDETRO
                     {
                         control.BackColor = Color.FromArgb
                         (
-                            (int)byte.Parse(elementModel.elementLabel.BackColorA),
-                            (int)byte.Parse(elementModel.elementLabel.BackColorR),
-                            (int)byte.Parse(elementModel.elementLabel.BackColorG),
-                            (int)byte.Parse(elementModel.elementLabel.BackColorB)
+                            byte.Parse(elementModel.elementLabel.BackColorA),
+                            byte.Parse(elementModel.elementLabel.BackColorR),
+                            byte.Parse(elementModel.elementLabel.BackColorG),
+                            byte.Parse(elementModel.elementLabel.BackColorB)
                         );
                         // Opaque white is treated as "no background" and shown as Transparent.
                         if (control.BackColor.Name == "ffffffff")

@@ -215,7 +215,7 @@ namespace PRIDETRO
             {
                 if (objets.Attribute("BackgroundImage") != null && objets.Attribute("BackgroundImage").Value != "")
                 {
-                    string originalUrl = (string)objets.Attribute("BackgroundImage").Value;
+                    string originalUrl = objets.Attribute("BackgroundImage").Value;
 
                     string url = OptimaEEContext.Host;
 
@@ -233,10 +233,10 @@ namespace PRIDETRO
                     var stream = this.GetBitmapImage(originalUrl);
                     Pnl.BackgroundImage = Image.FromStream(stream);
                 }
-                else if (objets.Attribute("backgroundColor") != null && objets.Attribute("backgroundColor").Value.ToString() != "")
+                else if (objets.Attribute("backgroundColor") != null && objets.Attribute("backgroundColor").Value != "")
                 {
                     int color = 0;
-                    bool parse = int.TryParse(objets.Attribute("backgroundColor").Value.ToString(), out color);
+                    bool parse = int.TryParse(objets.Attribute("backgroundColor").Value, out color);
                     if (parse)
                     {
                         // A negative value is turned positive before it is formatted as hex.
@@ -265,7 +265,7 @@ namespace PRIDETRO
         private void RefreshModel(XElement objets)
         {
 
-            EstChangerOrientation(int.Parse(objets.Attribute("orientation").Value.ToString()));
+            EstChangerOrientation(int.Parse(objets.Attribute("orientation").Value));
             RefreshPanelModele(objets);
 
             ElementModel element;
