@@ -255,8 +255,7 @@ namespace PRIDETRO
             {
                 MemoryStream mstmp = new MemoryStream();
                 img.Save(mstmp, ImageFormat.Jpeg);
-                byte[] retVal = mstmp.ToArray();
-                return retVal;
+                return mstmp.ToArray();
             }
             catch (Exception)
             {
@@ -270,8 +269,7 @@ namespace PRIDETRO
             try
             {
                 MemoryStream stByteArraytmp = new MemoryStream(BArray);
-                Image Image = Image.FromStream(stByteArraytmp);
-                return Image;
+                return Image.FromStream(stByteArraytmp);
             }
             catch (Exception)
             {

@@ -25,7 +25,6 @@ namespace PRIDETRO
             Task<string> FileIdTask = this._uploadService.Save(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData));
 
             FileIdTask.Wait();
-            string res = FileIdTask.Result;
             // Explorer opens on that same folder once the save has finished.
             Process.Start("explorer.exe", System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData));
            

@@ -50,8 +50,7 @@ namespace PRIDETRO
         public static string base64ToString(string value)
         {
             byte[] b = Convert.FromBase64String(value);
-            string decoded = Encoding.UTF8.GetString(b);
-            return decoded;
+            return Encoding.UTF8.GetString(b);
         }
 
         /// <summary>

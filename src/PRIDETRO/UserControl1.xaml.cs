@@ -31,8 +31,7 @@ namespace PRIDETRO
         {
             HttpClient httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Add("Authorization", OptimaEEContext.Api.GetAuthorizationToken());
-            Stream stream = await httpClient.GetStreamAsync(url);
-            return stream;
+            return await httpClient.GetStreamAsync(url);
         }
 
         public void Print()

@@ -29,8 +29,7 @@ namespace OPTIMA_EE.Service
         internal XElement GetModele(string fileName)
         {
             var result = _api.Get<StringData>("optimaClient/printModele/" + fileName);
-            var xml = XElement.Parse(result.Data);
-            return xml;
+            return XElement.Parse(result.Data);
         }
 
         internal bool AddOrUpdateModele(PrintModel modele)
