@@ -43,7 +43,7 @@ namespace PRIDETRO
 
         XElement elemensXML;
 
-        bool estCahrgerListControle = false;
+        bool estChargerListControle = false;
 
         /// <summary>
         /// Initialise une nouvelle instance de la classe <see cref="FormModele"/>.
@@ -51,8 +51,8 @@ namespace PRIDETRO
         public FormModele(PrintModel modele, XElement elemensXML, List<ChampInfo> champsInfos)
         {
             InitializeComponent();
-            this.pictureBoxPhoto.DeleteElement += PictureBoxQRCode_DeleteElement;
-            this.pictureBoxQRCode.DeleteElement += PictureBoxQRCode_DeleteElement;
+            this.pictureBoxPhoto.DeleteElement += PictureBox_DeleteElement;
+            this.pictureBoxQRCode.DeleteElement += PictureBox_DeleteElement;
             this.cboOrientation.SelectedIndex = 0;
             ModeleAModifier = modele;
             infosComplémentaire = champsInfos.ToList();
@@ -63,7 +63,7 @@ namespace PRIDETRO
         /// Removes every panel control whose Tag is the same object (reference equality) as the
         /// deleted control's Tag. Controls with a null Tag are never removed here.
         /// </summary>
-        void PictureBoxQRCode_DeleteElement(PelneliaPrintBadges.usrInteractiveControl usrInteractiveControl)
+        void PictureBox_DeleteElement(PelneliaPrintBadges.usrInteractiveControl usrInteractiveControl)
         {
             List<Control> list = new List<Control>();
             foreach (var item in this.panelModele.Controls)
@@ -134,7 +134,7 @@ namespace PRIDETRO
             // controls.
             buttonSupprimer.Enabled = (ModeleAModifier.ModeleId != 0);
             buttonCreation.Enabled = (textBoxNom.Text != string.Empty);
-            estCahrgerListControle = true;
+            estChargerListControle = true;
         }
 
         public event AjouterModeleEventHandler AjouterModele;
@@ -963,7 +963,7 @@ namespace PRIDETRO
         {
             try
             {
-                if (estCahrgerListControle)
+                if (estChargerListControle)
                 {
 
                     // ItemCheck fires before the Checked value changes, so "not yet checked" means

@@ -215,15 +215,15 @@ namespace PRIDETRO
         {
             // OK requires at least one checked company and a non-blank name; the group and dates
             // are optional.
-            bool ok1 = (from s in this.sociétés where s.EstSélectionnée select s).ToList().Count > 0;
-            bool ok2 = !string.IsNullOrWhiteSpace(this.textBoxNom.Text);
-            if (!ok2)
+            bool sociétéCochée = (from s in this.sociétés where s.EstSélectionnée select s).ToList().Count > 0;
+            bool nomRenseigné = !string.IsNullOrWhiteSpace(this.textBoxNom.Text);
+            if (!nomRenseigné)
             {
                 // The red colour is cleared only by a key press in the name box.
                 labelNom.Foreground = Brushes.Red;
             }
            
-            this.buttonOk.IsEnabled = ok1 && ok2;
+            this.buttonOk.IsEnabled = sociétéCochée && nomRenseigné;
             this.buttonOk.Opacity = this.buttonOk.IsEnabled ? 1 : 0.5;
         }
 

@@ -149,19 +149,19 @@ namespace PRIDETRO
             try
             {
 
-                FormPrinting pp = new FormPrinting(this.Pnl, true, false);
+                FormPrinting impression = new FormPrinting(this.Pnl, true, false);
 
                 // A card wider than 300 is the 340 x 211 landscape layout. Any narrower card is
                 // the portrait layout.
-                if (this.Pnl.Width > 300) pp.Orientation = OrientationENum.Landscape;
-                else pp.Orientation = OrientationENum.Portrait;
+                if (this.Pnl.Width > 300) impression.Orientation = OrientationENum.Landscape;
+                else impression.Orientation = OrientationENum.Portrait;
 
                 if (imprimanteName == "")
                     imprimanteName = getDefaultPrint();
-                pp.PrintPreview = false;
-                pp.NomPrint = imprimanteName;
+                impression.PrintPreview = false;
+                impression.NomPrint = imprimanteName;
 
-                pp.Print();
+                impression.Print();
             }
             catch (Exception ex)
             {
@@ -172,16 +172,16 @@ namespace PRIDETRO
         {
             try
             {
-                FormPrinting pp = new FormPrinting(this.Pnl, true, true);
+                FormPrinting impression = new FormPrinting(this.Pnl, true, true);
 
                 // Moves the card to the top edge so the preview starts at the origin.
                 this.Pnl.Top = 0;
-                if (this.Pnl.Width > 300) pp.Orientation = OrientationENum.Landscape;
-                else pp.Orientation = OrientationENum.Portrait;
+                if (this.Pnl.Width > 300) impression.Orientation = OrientationENum.Landscape;
+                else impression.Orientation = OrientationENum.Portrait;
 
-                pp.PrintPreview = true;
+                impression.PrintPreview = true;
 
-                pp.Print();
+                impression.Print();
             }
             catch (Exception ex)
             {

@@ -94,20 +94,20 @@ namespace PRIDETRO
                     {
                         foreach (var childItem in v.Items)
                         {
-                            MenuItem vv = childItem as MenuItem;
-                            if (vv == null)
+                            MenuItem childMenuItem = childItem as MenuItem;
+                            if (childMenuItem == null)
                                 continue;
 
-                            if (vv.Tag != null)
-                                vv.Header = GetString(vv.Tag.ToString(), langue);
+                            if (childMenuItem.Tag != null)
+                                childMenuItem.Header = GetString(childMenuItem.Tag.ToString(), langue);
 
-                            if (vv.Items.Count != 0)
+                            if (childMenuItem.Items.Count != 0)
                             {
                                 // A Separator at this depth is skipped, as at the level above.
-                                foreach (MenuItem childItem2 in vv.Items.OfType<MenuItem>())
+                                foreach (MenuItem grandChildItem in childMenuItem.Items.OfType<MenuItem>())
                                 {
-                                    if (childItem2.Tag != null)
-                                        childItem2.Header = GetString(childItem2.Tag.ToString(), langue);
+                                    if (grandChildItem.Tag != null)
+                                        grandChildItem.Header = GetString(grandChildItem.Tag.ToString(), langue);
                                 }
                             }
                         }
